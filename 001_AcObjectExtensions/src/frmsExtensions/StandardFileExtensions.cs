@@ -8,4 +8,8 @@ namespace frmsExtensions
     /// </summary>
     public enum SelectedColorMode { ACI = 1, TrueColor = 2, Nothing = 0 };
     public enum ShowStyle { Normal = 0, ListOnly = 1 };
+    /// <summary>
+    /// The kinds of file that the standard file dialogs offer.
+    /// </summary>
+    public enum StandardFileExtensions { AutoCADDrawing };
 }
