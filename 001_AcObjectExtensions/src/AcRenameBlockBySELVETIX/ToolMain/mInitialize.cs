@@ -56,6 +56,9 @@ namespace AcRenameBlockBySELVETIX.ToolMain
             }
             LanguageHandling.SetCurrentLanguageRessources();
             AssemblyInfo.AssemblyInfo _App = new AssemblyInfo.AssemblyInfo();
+            ApplicationName = _App.Title;
+            ApplicationLocation = _App.Folder;
+            ApplicationFilenBaseName = _App.FileBaseName;
             #region RegistryEinträge
 
             // The DLL path is built by plain concatenation, so ApplicationLocation must already
@@ -105,6 +108,11 @@ namespace AcRenameBlockBySELVETIX.ToolMain
             Autodesk.AutoCAD.ApplicationServices.Document _ActiveDocument = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Autodesk.AutoCAD.EditorInput.Editor _ActEditor = _ActiveDocument.Editor;
             _ActEditor.WriteMessage("\n-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+");
+            _ActEditor.WriteMessage("\n" + _ApplicationNameDisplayed);
+            foreach (string _Line in _CommandsDisplayed)
+            {
+                _ActEditor.WriteMessage("\n" + _Line);
+            }
 
             #endregion
 
@@ -167,6 +175,10 @@ namespace AcRenameBlockBySELVETIX.ToolMain
             MenuExtensions.ContextMenuInsert(_miToWBlockContext, Autodesk.AutoCAD.Runtime.RXObject.GetClass(typeof(Autodesk.AutoCAD.DatabaseServices.Entity)));
 
             #endregion
+
+            // The ribbon is made on the first idle, once AutoCAD has loaded it.
+            _Application_Idle = Application_Idle;
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.Idle += _Application_Idle;
 
             }
 
