@@ -104,6 +104,26 @@ namespace Tests
         }
 
         [Fact]
+        public void AnUnreachableLicenceServiceCountsAsNotLicensedAndDoesNotStopUnloading()
+        {
+            Load();
+            AcRenameBlockBySELVETIX.Properties.Settings.Default.LicenseServiceAddress = "http://localhost:1/CyveLio/";
+            try
+            {
+                mInitialize._LizenzInProgress = true;
+                mInitialize._IsLizensiert = true;
+                new AcRenameBlockBySELVETIX.RenlaDexServiceClient.LicenseWorker(new Autodesk.AutoCAD.AcInfoCenterConn.InfoCenterManager()).Show();
+                for (int i = 0; i < 300 && mInitialize._LizenzInProgress; i++) Thread.Sleep(100);
+                Assert.False(mInitialize._LizenzInProgress || mInitialize._IsLizensiert);
+                new mInitialize().Terminate();
+            }
+            finally
+            {
+                AcRenameBlockBySELVETIX.Properties.Settings.Default.LicenseServiceAddress = TestLicenseService;
+            }
+        }
+
+        [Fact]
         public void RenameRefusesBadCharactersAndExistingNamesThenRenamesTheDefinition()
         {
             Drawing.Open();
