@@ -356,7 +356,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             List<BlockTableRecord> records = Live(Table.Records).Where(id => keep == null || keep.Contains(id.Handle.Value)).Select(id => (BlockTableRecord)Get(id)).ToList();
             foreach (BlockTableRecord r in records)
             {
-                Line(text, "BLOCK", r, "name=" + r.Name, r.IsDynamicBlock ? "dynamic=1" : null,
+                Append(text, "BLOCK", r, "name=" + r.Name, r.IsDynamicBlock ? "dynamic=1" : null,
                     r.DynamicSource.IsNull ? null : "source=" + r.DynamicSource.Handle, r.IsFromExternalReference ? "xref=" + r.PathName : null);
             }
             foreach (BlockTableRecord r in records)
@@ -365,22 +365,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 {
                     if (keep != null && !keep.Contains(id.Handle.Value)) continue;
                     DBObject obj = Get(id);
-                    if (obj is AttributeDefinition) Line(text, "ATTDEF", obj, "tag=" + ((AttributeDefinition)obj).Tag, "text=" + ((DBText)obj).TextString);
-                    if (obj is Line) Line(text, "LINE", obj, "from=" + ((Line)obj).StartPoint, "to=" + ((Line)obj).EndPoint);
+                    if (obj is AttributeDefinition) Append(text, "ATTDEF", obj, "tag=" + ((AttributeDefinition)obj).Tag, "text=" + ((DBText)obj).TextString);
+                    if (obj is Line) Append(text, "LINE", obj, "from=" + ((Line)obj).StartPoint, "to=" + ((Line)obj).EndPoint);
                     BlockReference reference = obj as BlockReference;
                     if (reference == null) continue;
-                    Line(text, "INSERT", obj, "block=" + reference.BlockTableRecord.Handle, "at=" + reference.Position);
+                    Append(text, "INSERT", obj, "block=" + reference.BlockTableRecord.Handle, "at=" + reference.Position);
                     foreach (ObjectId a in reference.AttributeCollection)
                     {
                         AttributeReference attribute = (AttributeReference)Get(a);
-                        Line(text, "ATTRIB", attribute, "tag=" + attribute.Tag, "text=" + attribute.TextString);
+                        Append(text, "ATTRIB", attribute, "tag=" + attribute.Tag, "text=" + attribute.TextString);
                     }
                 }
             }
             return text.ToString();
         }
 
-        private static void Line(StringBuilder text, string kind, DBObject obj, params string[] fields)
+        private static void Append(StringBuilder text, string kind, DBObject obj, params string[] fields)
         {
             text.Append(kind).Append('\t').Append(obj.ObjectId.Handle);
             if (!(obj is BlockTableRecord)) text.Append("\towner=").Append(obj.OwnerId.Handle);
