@@ -145,7 +145,7 @@ namespace Tests
                 window.AddItem("three");
                 Assert.Equal(new[] { "wait", "wait", "wait" }, rows.Items.Cast<ListViewItem>().Select(r => r.ImageKey));
                 window.PerformStep();
-                window.InitProgress(5);
+                window.InitProgress(1);
                 window.PerformProgressStep();
                 window.CloseProgress();
                 window.PerformStep(true);
@@ -153,7 +153,9 @@ namespace Tests
                 window.SetStatus(2, -1);
                 window.SetStatus(7, -2);
                 Assert.Equal("done", rows.Items[2].ImageKey);
-                Assert.Equal(new[] { "3", "2", "1" }, counters.Items.Cast<ToolStripItem>().Select(i => i.Text));
+                window.PerformStep();
+                window.PerformStep();
+                Assert.Equal(new[] { "3", "4", "1" }, counters.Items.Cast<ToolStripItem>().Select(i => i.Text));
                 window.Finish();
                 Assert.True(window.ControlBox);
             }

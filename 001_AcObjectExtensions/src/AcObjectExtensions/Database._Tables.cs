@@ -32,7 +32,7 @@ namespace AcObjectExtensions
         public const String Style = "STYLE";
         /// <summary>AcDbLinetypeTableRecord</summary>
         /// <remarks>aNameLineTypeTableRecordd = AcTableNames.LTyp;</remarks>
-        public const String LTyp = "LTYP";
+        public const String LTyp = "LTYPE";
         /// <summary>AcDbRegAppTable</summary>
         /// <remarks>aNameRegAppTable = AcTableNames.Appid;</remarks>
         public const String Appid = "APPID";
@@ -41,7 +41,7 @@ namespace AcObjectExtensions
         public const String DimStyle = "DIMSTYLE";
         /// <summary>AcDbViewportTable</summary>
         /// <remarks>aNameViewportTable = AcTableNames.ViewPort;</remarks>
-        public const String ViewPort = "VIEWPORT";
+        public const String ViewPort = "VPORT";
         /// <summary>AcDbViewTable</summary>
         /// <remarks>aNameViewTable = AcTableNames.View;</remarks>
         public const String View = "VIEW";

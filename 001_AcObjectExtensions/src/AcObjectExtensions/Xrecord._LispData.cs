@@ -25,7 +25,7 @@ namespace AcObjectExtensions
         Int16 = 5003,
         Text = 1000,
         Double = 1040,
-        Int32 = 1070,
+        Int32 = 1071,
         ObjetcId = 1005,
         Point2D = 1010,
         Point3D = 1011,

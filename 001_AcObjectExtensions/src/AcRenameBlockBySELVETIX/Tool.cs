@@ -89,10 +89,10 @@ namespace AcRenameBlockBySELVETIX
                                 break;
                             }
                             // A name is rejected when repairing it would change it. If the only
-                            // difference is that spaces were dropped and the rest upper-cased, the
-                            // name still counts as valid, so "my block" is allowed.
+                            // difference is that spaces became underscores and the rest upper-cased,
+                            // the name still counts as valid, so "my block" is allowed.
                             string UnExtended = SymbolUtilityServices.RepairPreExtendedSymbolName(newName, false);
-                            if (newName.Replace(" ","").ToUpper() == UnExtended) {
+                            if (newName.Replace(" ","_").ToUpper() == UnExtended) {
                                 UnExtended = newName;
                             }// if
                             if (UnExtended.ToUpper() != newName.ToUpper())
@@ -299,7 +299,7 @@ namespace AcRenameBlockBySELVETIX
                             else
                             {
                                 string UnExtended = SymbolUtilityServices.RepairPreExtendedSymbolName(newName, false);
-                                if (newName.Replace(" ", "").ToUpper() == UnExtended)
+                                if (newName.Replace(" ", "_").ToUpper() == UnExtended)
                                 {
                                     UnExtended = newName;
                                 }// if
@@ -328,7 +328,7 @@ namespace AcRenameBlockBySELVETIX
                                 ObjectId _BTRIdClone = _BTRBlock.dtCloneBlockTableRecord(acT, newName);
                                 foreach (ObjectId _Id in _Collection)
                                 {
-                                    using (BlockReference _BrefItem = (BlockReference)acT.GetObject(_Id, OpenMode.ForWrite))
+                                    using (BlockReference _BrefItem = (BlockReference)acT.GetObject(_Id, OpenMode.ForWrite, false, true))
                                     {
                                         if (_BrefItem.IsDynamicBlock)
                                         {
@@ -398,9 +398,8 @@ namespace AcRenameBlockBySELVETIX
                         {
 
                             string UnExtended = SymbolUtilityServices.RepairPreExtendedSymbolName(newName, false);
-                            // Unlike the other commands, spaces are compared as underscores,
-                            // because the file name later becomes the external reference block
-                            // name.
+                            // Spaces are compared as underscores, because the file name later
+                            // becomes the external reference block name.
                             if (newName.Replace(" ", "_").ToUpper() == UnExtended)
                             {
                                 UnExtended = newName;

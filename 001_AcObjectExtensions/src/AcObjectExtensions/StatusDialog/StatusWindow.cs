@@ -185,13 +185,14 @@ namespace AcObjectExtensions.StatusDialog
         /// <summary>
         /// Closes the current row as done or failed and moves on only if a next row exists. On the
         /// last row the index stays put, so a further call marks that row again while the counters
-        /// still rise.
+        /// still rise and the bar stays full.
         /// </summary>
         public void PerformStep(bool _EndWithError)
         {
             this._Finished++;
             this.Status_Finished.Text = this._Finished.ToString();
-            this.prg.Value = _Finished;
+            this.prg.Maximum = this._Gesamt;
+            this.prg.Value = Math.Min(_Finished, this._Gesamt);
             if (_EndWithError)
             {
                 this._FinishedWithFehler++;
