@@ -129,12 +129,12 @@ namespace Tests
             Drawing.Open();
             Drawing.Select(0x20, 0x22);
             string output;
-            using (new Dialogs(Dialogs.Type("bad name!"), Dialogs.Type("window"), Dialogs.Type("Gate")))
+            using (new Dialogs(Dialogs.Type("bad name!"), Dialogs.Type("window"), Dialogs.Type("Front Gate")))
             {
                 output = Drawing.Output(Tool.RunToolRename);
             }
             Assert.True(output.IndexOf(Res.wrongCharacter) < output.IndexOf(Res.BlockExists));
-            Assert.Contains("BLOCK\t3\tname=Gate\n", Drawing.Text);
+            Assert.Contains("BLOCK\t3\tname=Front Gate\n", Drawing.Text);
             Assert.Contains("INSERT\t20\towner=2\tblock=3", Drawing.Text);
         }
 
@@ -192,12 +192,12 @@ namespace Tests
             Drawing.Open();
             Drawing.Select(0x20);
             string output;
-            using (new Dialogs(Dialogs.Type(new string('D', 32)), Dialogs.Type("Door"), Dialogs.Type("DoorB")))
+            using (new Dialogs(Dialogs.Type(new string('D', 32)), Dialogs.Type("Door"), Dialogs.Type("Door B")))
             {
                 output = Drawing.Output(Tool.RunToolClone);
             }
             Assert.True(output.IndexOf(Res.NameToLong) < output.IndexOf(Res.BlockExists));
-            string copy = Regex.Match(Drawing.Text, "BLOCK\t(\\w+)\tname=DoorB\n").Groups[1].Value;
+            string copy = Regex.Match(Drawing.Text, "BLOCK\t(\\w+)\tname=Door B\n").Groups[1].Value;
             Assert.Contains("INSERT\t20\towner=2\tblock=" + copy, Drawing.Text);
             Assert.Contains("INSERT\t22\towner=2\tblock=3", Drawing.Text);
             Assert.Matches("ATTDEF\t\\w+\towner=" + copy + "\ttag=NUMBER", Drawing.Text);

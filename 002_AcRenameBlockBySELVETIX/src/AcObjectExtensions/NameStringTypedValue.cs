@@ -15,10 +15,10 @@ namespace AcObjectExtensions
         public const string Layer = "LAYER";
         public const string Block = "BLOCK";
         public const string Style = "STYLE";
-        public const string LTyp = "LTYP";
+        public const string LTyp = "LTYPE";
         public const string Appid = "APPID";
         public const string DimStyle = "DIMSTYLE";
-        public const string ViewPort = "VIEWPORT";
+        public const string ViewPort = "VPORT";
         public const string View = "VIEW";
         public const string Ucs = "UCS";
     }
@@ -38,7 +38,7 @@ namespace AcObjectExtensions
         Int16 = 5003,
         Text = 1000,
         Double = 1040,
-        Int32 = 1070,
+        Int32 = 1071,
         ObjetcId = 1005,
         Point2D = 1010,
         Point3D = 1011,

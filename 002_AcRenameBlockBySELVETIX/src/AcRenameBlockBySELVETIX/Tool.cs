@@ -102,10 +102,10 @@ namespace AcRenameBlockBySELVETIX
 
                             // RULES:
                             string lRepaired = SymbolUtilityServices.RepairPreExtendedSymbolName(_BlockNewName, false);
-                            // If the only change the repair made was dropping spaces and
-                            // upper-casing, the input is kept as typed, so names with spaces are
-                            // accepted.
-                            if (_BlockNewName.Replace(" ", "").ToUpper() == lRepaired)
+                            // If the only change the repair made was turning spaces into
+                            // underscores and upper-casing, the input is kept as typed, so names
+                            // with spaces are accepted.
+                            if (_BlockNewName.Replace(" ", "_").ToUpper() == lRepaired)
                             {
                                 lRepaired = _BlockNewName;
                             }
@@ -344,7 +344,7 @@ namespace AcRenameBlockBySELVETIX
                             {
                                 // RULES:
                                 string lRepaired = SymbolUtilityServices.RepairPreExtendedSymbolName(_BlockNewName, false);
-                                if (_BlockNewName.Replace(" ", "").ToUpper() == lRepaired)
+                                if (_BlockNewName.Replace(" ", "_").ToUpper() == lRepaired)
                                 {
                                     lRepaired = _BlockNewName;
                                 }
@@ -377,7 +377,7 @@ namespace AcRenameBlockBySELVETIX
 
                                 foreach (ObjectId _BlkRef in _IDFromSelection)
                                 {
-                                    using (BlockReference lBlockRef = (BlockReference)_lTransaction.GetObject(_BlkRef, OpenMode.ForWrite))
+                                    using (BlockReference lBlockRef = (BlockReference)_lTransaction.GetObject(_BlkRef, OpenMode.ForWrite, false, true))
                                     {
                                         if (lBlockRef.IsDynamicBlock)
                                         {
@@ -447,8 +447,8 @@ namespace AcRenameBlockBySELVETIX
                         {
                             // RULES:
                             string lRepaired = SymbolUtilityServices.RepairPreExtendedSymbolName(_BlockNewName, false);
-                            // Unlike the other commands, spaces are compared as underscores here,
-                            // matching how the repair treats them in this check.
+                            // Spaces are compared as underscores, matching how the repair treats
+                            // them.
                             if (_BlockNewName.Replace(" ", "_").ToUpper() == lRepaired)
                             {
                                 lRepaired = _BlockNewName;
